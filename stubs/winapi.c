@@ -37,7 +37,6 @@ typedef struct MemoryDC
     void *pImage;
     uint32_t *puiPixels;
     int iWidth;
-    int iHeight;
     Bitmap *pbmSelected;
     struct MemoryDC *pNext;
 } MemoryDC;
@@ -84,11 +83,12 @@ int ReleaseDC(void *hWnd, void *hDC)
 void *CreateCompatibleDC(void *hDC)
 {
     MemoryDC *pDC = calloc(1, sizeof(MemoryDC));
+    int iHeight;
     OpenScreen();
     pDC->iWidth = DisplayWidth(pDisplay, DefaultScreen(pDisplay));
-    pDC->iHeight = DisplayHeight(pDisplay, DefaultScreen(pDisplay));
-    pDC->puiPixels = calloc((size_t)pDC->iWidth * pDC->iHeight, sizeof(uint32_t));
-    GdipCreateBitmapFromScan0(pDC->iWidth, pDC->iHeight, pDC->iWidth * 4, PixelFormat32bppRGB, pDC->puiPixels, &pDC->pImage);
+    iHeight = DisplayHeight(pDisplay, DefaultScreen(pDisplay));
+    pDC->puiPixels = calloc((size_t)pDC->iWidth * iHeight, sizeof(uint32_t));
+    GdipCreateBitmapFromScan0(pDC->iWidth, iHeight, pDC->iWidth * 4, PixelFormat32bppRGB, pDC->puiPixels, &pDC->pImage);
     GdipGetImageGraphicsContext(pDC->pImage, &pDC->pGraphics);
     pDC->pNext = pFirstDC;
     pFirstDC = pDC;
@@ -111,10 +111,9 @@ void *SelectObject(void *hDC, void *hObject)
     return pbmOld;
 }
 
-/// Gives the bounds of a DC: the selected bitmap's for a memory DC, the screen's otherwise.
-static void GetBounds(void *hDC, int *piWidth, int *piHeight)
+/// Gives the bounds of a DC: the selected bitmap's for a memory DC, the screen's for none.
+static void GetBounds(MemoryDC *pDC, int *piWidth, int *piHeight)
 {
-    MemoryDC *pDC = FindDC(hDC);
     *piWidth = pDC == NULL ? DisplayWidth(pDisplay, DefaultScreen(pDisplay)) : pDC->pbmSelected->iWidth;
     *piHeight = pDC == NULL ? DisplayHeight(pDisplay, DefaultScreen(pDisplay)) : pDC->pbmSelected->iHeight;
 }
@@ -127,8 +126,8 @@ int BitBlt(void *hDest, int iXDest, int iYDest, int iWidth, int iHeight, void *h
     MemoryDC *pDest = FindDC(hDest);
     MemoryDC *pSrc = FindDC(hSrc);
     XImage *pimgScreen = NULL;
-    GetBounds(hDest, &iDestWidth, &iDestHeight);
-    GetBounds(hSrc, &iSrcWidth, &iSrcHeight);
+    GetBounds(pDest, &iDestWidth, &iDestHeight);
+    GetBounds(pSrc, &iSrcWidth, &iSrcHeight);
     // Move the start inside both bounds, then cut the size to what both still hold.
     iX = iXDest < 0 ? -iXDest : 0;
     iX = iXSrc + iX < 0 ? -iXSrc : iX;
