@@ -80,15 +80,17 @@ namespace ShowMouse.Tests
         {
             Bitmap bmpBefore = Capture();
             List<Bitmap> lbmpFrames = new List<Bitmap>();
+            Rectangle rLastFrame = Rectangle.Empty;
             smsShape.iDrawingSpeed = 200;
             Task tDraw = Task.Run(() => smsShape.Draw(smlLine, pXY, IntPtr.Zero));
             while (!tDraw.IsCompleted)
             {
                 Bitmap bmpScreen = Capture();
                 Rectangle rFrame = Bounds(bmpScreen, smlLine.clColor);
-                if (!rFrame.IsEmpty && (lbmpFrames.Count == 0 || Bounds(lbmpFrames.Last(), smlLine.clColor) != rFrame))
+                if (!rFrame.IsEmpty && rFrame != rLastFrame)
                 {
                     lbmpFrames.Add(bmpScreen);
+                    rLastFrame = rFrame;
                 }
             }
             tDraw.Wait();
