@@ -1,7 +1,8 @@
 // Stand-in for the Windows DLLs user32.dll and gdi32.dll, for Mono on X11: only the eight
-// functions that ShowMouse.Utils.WinAPI declares. The screen DC is the X root window; a memory
-// DC is a libgdiplus graphics over a pixel buffer of its own, which Graphics.FromHdc accepts;
-// BitBlt copies pixels between the two with XGetImage and XPutImage.
+// functions that ShowMouse.Utils.WinAPI declares. GetDC gives a DC on an X window, the root
+// window for the screen; a memory DC is a libgdiplus graphics over a pixel buffer of its own,
+// which Graphics.FromHdc accepts; BitBlt copies pixels between the two with XGetImage and
+// XPutImage.
 #include <stdint.h>
 #include <stdlib.h>
 #include <X11/Xlib.h>
@@ -29,21 +30,23 @@ typedef struct
     int iHeight;
 } Bitmap;
 
-/// A memory DC: its handle is the graphics, its pixels are screen sized, its bounds are those
-/// of the selected bitmap.
-typedef struct MemoryDC
+/// A DC. A memory DC's handle is its graphics, its pixels are screen sized and its bounds are
+/// those of the selected bitmap; a window DC has no pixels, its handle is itself and its bounds
+/// are those of its X window.
+typedef struct DC
 {
     void *pGraphics;
     void *pImage;
     uint32_t *puiPixels;
     int iWidth;
     Bitmap *pbmSelected;
-    struct MemoryDC *pNext;
-} MemoryDC;
+    Window wWindow;
+    struct DC *pNext;
+} DC;
 
 static Display *pDisplay;
 static GC gcScreen;
-static MemoryDC *pFirstDC;
+static DC *pFirstDC;
 
 static void OpenScreen(void)
 {
@@ -59,9 +62,9 @@ static void OpenScreen(void)
     }
 }
 
-static MemoryDC *FindDC(void *hDC)
+static DC *FindDC(void *hDC)
 {
-    MemoryDC *pDC = pFirstDC;
+    DC *pDC = pFirstDC;
     while (pDC != NULL && pDC->pGraphics != hDC)
     {
         pDC = pDC->pNext;
@@ -69,29 +72,57 @@ static MemoryDC *FindDC(void *hDC)
     return pDC;
 }
 
+/// Makes a DC with nothing in it and puts it first in the list.
+static DC *NewDC(void)
+{
+    DC *pDC = calloc(1, sizeof(DC));
+    OpenScreen();
+    pDC->pNext = pFirstDC;
+    pFirstDC = pDC;
+    return pDC;
+}
+
+/// Takes a DC out of the list; NULL where the handle is no DC.
+static DC *UnlinkDC(void *hDC)
+{
+    DC **ppLink = &pFirstDC;
+    DC *pDC;
+    while (*ppLink != NULL && (*ppLink)->pGraphics != hDC)
+    {
+        ppLink = &(*ppLink)->pNext;
+    }
+    pDC = *ppLink;
+    if (pDC != NULL)
+    {
+        *ppLink = pDC->pNext;
+    }
+    return pDC;
+}
+
 void *GetDC(void *hWnd)
 {
-    OpenScreen();
-    return (void *)DefaultRootWindow(pDisplay);
+    DC *pDC = NewDC();
+    pDC->wWindow = hWnd == NULL ? DefaultRootWindow(pDisplay) : (Window)hWnd;
+    pDC->pGraphics = pDC;
+    return pDC;
 }
 
 int ReleaseDC(void *hWnd, void *hDC)
 {
-    return 1;
+    DC *pDC = UnlinkDC(hDC);
+    free(pDC);
+    return pDC != NULL;
 }
 
 void *CreateCompatibleDC(void *hDC)
 {
-    MemoryDC *pDC = calloc(1, sizeof(MemoryDC));
+    DC *pDC = NewDC();
     int iHeight;
-    OpenScreen();
     pDC->iWidth = DisplayWidth(pDisplay, DefaultScreen(pDisplay));
     iHeight = DisplayHeight(pDisplay, DefaultScreen(pDisplay));
     pDC->puiPixels = calloc((size_t)pDC->iWidth * iHeight, sizeof(uint32_t));
     GdipCreateBitmapFromScan0(pDC->iWidth, iHeight, pDC->iWidth * 4, PixelFormat32bppRGB, pDC->puiPixels, &pDC->pImage);
     GdipGetImageGraphicsContext(pDC->pImage, &pDC->pGraphics);
-    pDC->pNext = pFirstDC;
-    pFirstDC = pDC;
     return pDC->pGraphics;
 }
 
@@ -105,27 +136,42 @@ void *CreateCompatibleBitmap(void *hDC, int iWidth, int iHeight)
 
 void *SelectObject(void *hDC, void *hObject)
 {
-    MemoryDC *pDC = FindDC(hDC);
+    DC *pDC = FindDC(hDC);
     Bitmap *pbmOld = pDC->pbmSelected;
     pDC->pbmSelected = hObject;
     return pbmOld;
 }
 
-/// Gives the bounds of a DC: the selected bitmap's for a memory DC, the screen's for none.
-static void GetBounds(MemoryDC *pDC, int *piWidth, int *piHeight)
+/// Gives the bounds of a DC: the selected bitmap's for a memory DC, its window's for a window DC.
+static void GetBounds(DC *pDC, int *piWidth, int *piHeight)
 {
-    *piWidth = pDC == NULL ? DisplayWidth(pDisplay, DefaultScreen(pDisplay)) : pDC->pbmSelected->iWidth;
-    *piHeight = pDC == NULL ? DisplayHeight(pDisplay, DefaultScreen(pDisplay)) : pDC->pbmSelected->iHeight;
+    Window wRoot;
+    int iX, iY;
+    unsigned int uiWidth, uiHeight, uiBorder, uiDepth;
+    if (pDC->puiPixels != NULL)
+    {
+        *piWidth = pDC->pbmSelected->iWidth;
+        *piHeight = pDC->pbmSelected->iHeight;
+        return;
+    }
+    XGetGeometry(pDisplay, pDC->wWindow, &wRoot, &iX, &iY, &uiWidth, &uiHeight, &uiBorder, &uiDepth);
+    *piWidth = (int)uiWidth;
+    *piHeight = (int)uiHeight;
 }
 
-/// Copies a rectangle between the screen and a memory DC (or two memory DCs), only where it
-/// lies inside both, so a rectangle that leaves the screen copies its part on the screen.
+/// Copies a rectangle between a window DC and a memory DC (or two memory DCs), only where it
+/// lies inside both, so a rectangle that leaves the screen copies its part on the screen; a
+/// handle that is no DC copies nothing.
 int BitBlt(void *hDest, int iXDest, int iYDest, int iWidth, int iHeight, void *hSrc, int iXSrc, int iYSrc, uint32_t uiRop)
 {
     int iDestWidth, iDestHeight, iSrcWidth, iSrcHeight, iX, iY;
-    MemoryDC *pDest = FindDC(hDest);
-    MemoryDC *pSrc = FindDC(hSrc);
+    DC *pDest = FindDC(hDest);
+    DC *pSrc = FindDC(hSrc);
     XImage *pimgScreen = NULL;
+    if (pDest == NULL || pSrc == NULL)
+    {
+        return 0;
+    }
     GetBounds(pDest, &iDestWidth, &iDestHeight);
     GetBounds(pSrc, &iSrcWidth, &iSrcHeight);
     // Move the start inside both bounds, then cut the size to what both still hold.
@@ -147,18 +193,18 @@ int BitBlt(void *hDest, int iXDest, int iYDest, int iWidth, int iHeight, void *h
     {
         return 0;
     }
-    if (pSrc == NULL || pDest == NULL)
+    if (pSrc->puiPixels == NULL || pDest->puiPixels == NULL)
     {
-        pimgScreen = pSrc == NULL ? XGetImage(pDisplay, (Drawable)hSrc, iXSrc, iYSrc, iWidth, iHeight, AllPlanes, ZPixmap)
-                                  : XGetImage(pDisplay, (Drawable)hDest, iXDest, iYDest, iWidth, iHeight, AllPlanes, ZPixmap);
+        pimgScreen = pSrc->puiPixels == NULL ? XGetImage(pDisplay, pSrc->wWindow, iXSrc, iYSrc, iWidth, iHeight, AllPlanes, ZPixmap)
+                                             : XGetImage(pDisplay, pDest->wWindow, iXDest, iYDest, iWidth, iHeight, AllPlanes, ZPixmap);
     }
     for (iY = 0; iY < iHeight; iY++)
     {
         for (iX = 0; iX < iWidth; iX++)
         {
-            uint32_t uiPixel = pSrc == NULL ? (uint32_t)XGetPixel(pimgScreen, iX, iY)
-                                            : pSrc->puiPixels[(iYSrc + iY) * pSrc->iWidth + iXSrc + iX];
-            if (pDest == NULL)
+            uint32_t uiPixel = pSrc->puiPixels == NULL ? (uint32_t)XGetPixel(pimgScreen, iX, iY)
+                                                       : pSrc->puiPixels[(iYSrc + iY) * pSrc->iWidth + iXSrc + iX];
+            if (pDest->puiPixels == NULL)
             {
                 XPutPixel(pimgScreen, iX, iY, uiPixel & 0x00FFFFFF);
             }
@@ -168,9 +214,9 @@ int BitBlt(void *hDest, int iXDest, int iYDest, int iWidth, int iHeight, void *h
             }
         }
     }
-    if (pDest == NULL)
+    if (pDest->puiPixels == NULL)
     {
-        XPutImage(pDisplay, (Drawable)hDest, gcScreen, pimgScreen, 0, 0, iXDest, iYDest, iWidth, iHeight);
+        XPutImage(pDisplay, pDest->wWindow, gcScreen, pimgScreen, 0, 0, iXDest, iYDest, iWidth, iHeight);
         XSync(pDisplay, False);
     }
     if (pimgScreen != NULL)
@@ -182,18 +228,11 @@ int BitBlt(void *hDest, int iXDest, int iYDest, int iWidth, int iHeight, void *h
 
 int DeleteDC(void *hDC)
 {
-    MemoryDC **ppLink = &pFirstDC;
-    MemoryDC *pDC;
-    while (*ppLink != NULL && (*ppLink)->pGraphics != hDC)
-    {
-        ppLink = &(*ppLink)->pNext;
-    }
-    pDC = *ppLink;
+    DC *pDC = UnlinkDC(hDC);
     if (pDC == NULL)
     {
         return 0;
     }
-    *ppLink = pDC->pNext;
     GdipDeleteGraphics(pDC->pGraphics);
     GdipDisposeImage(pDC->pImage);
     free(pDC->puiPixels);
