@@ -69,9 +69,9 @@ namespace ShowMouse.DataTypes
             {
                 iWidth = iShapeSize;
                 iHeight = iShapeSize;
-                // With no window handle the whole screen DC is used, so pXY is taken as screen
-                // coordinates.
-                IntPtr iHandle = hWnd == IntPtr.Zero ? WinAPI.GetDC(IntPtr.Zero) : hWnd;
+                // The window's DC, or the whole screen's with no window handle, so pXY is taken in
+                // the window's client coordinates, or as screen coordinates.
+                IntPtr iHandle = WinAPI.GetDC(hWnd);
 
                 IntPtr iBackBufferHDC = WinAPI.CreateCompatibleDC(iHandle);
                 IntPtr iBackBufferHBmp = WinAPI.CreateCompatibleBitmap(iHandle, iWidth, iHeight);
@@ -118,7 +118,7 @@ namespace ShowMouse.DataTypes
                 WinAPI.DeleteDC(iDrawingDC);
                 // Graphics objects must be disposed before their DCs are deleted, and the bitmaps
                 // are deleted only after the DCs that held them.
-                WinAPI.ReleaseDC(IntPtr.Zero, iHandle);
+                WinAPI.ReleaseDC(hWnd, iHandle);
                 WinAPI.DeleteObject(iBackBufferHBmp);
                 WinAPI.DeleteObject(iDrawingHBmp);
 
@@ -167,7 +167,7 @@ namespace ShowMouse.DataTypes
             {
                 iWidth = iShapeSize;
                 iHeight = iShapeSize;
-                IntPtr iHandle = hWnd == IntPtr.Zero ? WinAPI.GetDC(IntPtr.Zero) : hWnd;
+                IntPtr iHandle = WinAPI.GetDC(hWnd);
 
                 IntPtr iBackBufferHDC = WinAPI.CreateCompatibleDC(iHandle);
                 IntPtr iBackBufferHBmp = WinAPI.CreateCompatibleBitmap(iHandle, iWidth, iHeight);
@@ -203,7 +203,7 @@ namespace ShowMouse.DataTypes
 
                 WinAPI.DeleteDC(iBackBufferHDC);
                 WinAPI.DeleteDC(iDrawingDC);
-                WinAPI.ReleaseDC(IntPtr.Zero, iHandle);
+                WinAPI.ReleaseDC(hWnd, iHandle);
                 WinAPI.DeleteObject(iBackBufferHBmp);
                 WinAPI.DeleteObject(iDrawingHBmp);
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using ShowMouse.DataTypes;
 using Xunit;
 
@@ -43,6 +44,22 @@ namespace ShowMouse.Tests
         }
 
         [Fact]
+        public void SquareInAWindowIsDrawnRoundItsClientPoint()
+        {
+            using (Form frmWindow = new Form())
+            {
+                frmWindow.StartPosition = FormStartPosition.Manual;
+                frmWindow.Location = new Point(10, 10);
+                frmWindow.Show();
+                Application.DoEvents();
+                ClickableButton cbLeft = new Buttons().GetLeftButton();
+                List<Bitmap> lbmpFrames = DrawFrames(cbLeft.smsDrawingShape, cbLeft.smlLineData, frmWindow.PointToClient(new Point(100, 100)), frmWindow.Handle);
+
+                Assert.Equal(new[] { Square(80, 40), Square(85, 30), Square(90, 20), Square(95, 10) }, lbmpFrames.Select(b => Bounds(b, Color.Red)));
+            }
+        }
+
+        [Fact]
         public void CrossDrawsTwoCentreLinesInShrinkingFrames()
         {
             SMLine smlBlue = new SMLine();
@@ -76,13 +93,13 @@ namespace ShowMouse.Tests
         /// Runs Draw slowed down on another thread and returns the first screen read of each
         /// frame seen meanwhile; checks that the screen is back as it was once Draw returns
         /// </summary>
-        private static List<Bitmap> DrawFrames(SMShape smsShape, SMLine smlLine, Point pXY)
+        private static List<Bitmap> DrawFrames(SMShape smsShape, SMLine smlLine, Point pXY, IntPtr hWnd = default(IntPtr))
         {
             Bitmap bmpBefore = Capture();
             List<Bitmap> lbmpFrames = new List<Bitmap>();
             Rectangle rLastFrame = Rectangle.Empty;
             smsShape.iDrawingSpeed = 200;
-            Task tDraw = Task.Run(() => smsShape.Draw(smlLine, pXY, IntPtr.Zero));
+            Task tDraw = Task.Run(() => smsShape.Draw(smlLine, pXY, hWnd));
             while (!tDraw.IsCompleted)
             {
                 Bitmap bmpScreen = Capture();
