@@ -113,6 +113,7 @@ namespace ShowMouse.DataTypes
                 iBackBufferGraphics = null;
                 iDrawingGraphics.Dispose();
                 iDrawingGraphics = null;
+                paDrawingPen.Dispose();
 
                 WinAPI.DeleteDC(iBackBufferHDC);
                 WinAPI.DeleteDC(iDrawingDC);
@@ -200,6 +201,7 @@ namespace ShowMouse.DataTypes
                 iBackBufferGraphics = null;
                 iDrawingGraphics.Dispose();
                 iDrawingGraphics = null;
+                paDrawingPen.Dispose();
 
                 WinAPI.DeleteDC(iBackBufferHDC);
                 WinAPI.DeleteDC(iDrawingDC);
