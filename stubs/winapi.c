@@ -62,14 +62,16 @@ static void OpenScreen(void)
     }
 }
 
-static DC *FindDC(void *hDC)
+/// Gives the link in the list that holds the DC, or the NULL link at its end where the handle
+/// is no DC.
+static DC **FindDC(void *hDC)
 {
-    DC *pDC = pFirstDC;
-    while (pDC != NULL && pDC->pGraphics != hDC)
+    DC **ppLink = &pFirstDC;
+    while (*ppLink != NULL && (*ppLink)->pGraphics != hDC)
     {
-        pDC = pDC->pNext;
+        ppLink = &(*ppLink)->pNext;
     }
-    return pDC;
+    return ppLink;
 }
 
 /// Makes a DC with nothing in it and puts it first in the list.
@@ -85,13 +87,8 @@ static DC *NewDC(void)
 /// Takes a DC out of the list; NULL where the handle is no DC.
 static DC *UnlinkDC(void *hDC)
 {
-    DC **ppLink = &pFirstDC;
-    DC *pDC;
-    while (*ppLink != NULL && (*ppLink)->pGraphics != hDC)
-    {
-        ppLink = &(*ppLink)->pNext;
-    }
-    pDC = *ppLink;
+    DC **ppLink = FindDC(hDC);
+    DC *pDC = *ppLink;
     if (pDC != NULL)
     {
         *ppLink = pDC->pNext;
@@ -136,7 +133,7 @@ void *CreateCompatibleBitmap(void *hDC, int iWidth, int iHeight)
 
 void *SelectObject(void *hDC, void *hObject)
 {
-    DC *pDC = FindDC(hDC);
+    DC *pDC = *FindDC(hDC);
     Bitmap *pbmOld = pDC->pbmSelected;
     pDC->pbmSelected = hObject;
     return pbmOld;
@@ -165,8 +162,8 @@ static void GetBounds(DC *pDC, int *piWidth, int *piHeight)
 int BitBlt(void *hDest, int iXDest, int iYDest, int iWidth, int iHeight, void *hSrc, int iXSrc, int iYSrc, uint32_t uiRop)
 {
     int iDestWidth, iDestHeight, iSrcWidth, iSrcHeight, iX, iY;
-    DC *pDest = FindDC(hDest);
-    DC *pSrc = FindDC(hSrc);
+    DC *pDest = *FindDC(hDest);
+    DC *pSrc = *FindDC(hSrc);
     XImage *pimgScreen = NULL;
     if (pDest == NULL || pSrc == NULL)
     {
