@@ -60,8 +60,8 @@ namespace ShowMouse.DataTypes
             int iShapeSize = iSize;
             // The box is centred on the pointer; with iSize 40 and the pointer at (100,100) the
             // first frame covers 80..119 on both axes.
-            double iStartX = (pXY.X - (iShapeSize/2));
-            double iStartY = (pXY.Y - (iShapeSize/2));
+            int iStartX = pXY.X - iShapeSize / 2;
+            int iStartY = pXY.Y - iShapeSize / 2;
 
             // Each pass draws a frame 10 pixels smaller and 5 pixels further in, so 40 gives
             // frames of 40, 30, 20 and 10 and then stops; a size of zero or less draws nothing.
@@ -78,7 +78,7 @@ namespace ShowMouse.DataTypes
                 WinAPI.SelectObject(iBackBufferHDC, iBackBufferHBmp);
                 // The back buffer starts as a copy of what is under the frame, so the square is
                 // drawn over the real background.
-                WinAPI.BitBlt(iBackBufferHDC, 0, 0, iWidth, iHeight, iHandle, (int)iStartX, (int)iStartY, WinAPI.SRCCOPY);
+                WinAPI.BitBlt(iBackBufferHDC, 0, 0, iWidth, iHeight, iHandle, iStartX, iStartY, WinAPI.SRCCOPY);
                 Graphics iBackBufferGraphics = Graphics.FromHdc(iBackBufferHDC);
 
                 IntPtr iDrawingDC = WinAPI.CreateCompatibleDC(iHandle);
@@ -86,7 +86,7 @@ namespace ShowMouse.DataTypes
                 WinAPI.SelectObject(iDrawingDC, iDrawingHBmp);
                 // This second copy is left untouched and is blitted back after the pause to erase
                 // the frame.
-                WinAPI.BitBlt(iDrawingDC, 0, 0, iWidth, iHeight, iHandle, (int)iStartX, (int)iStartY, WinAPI.SRCCOPY);
+                WinAPI.BitBlt(iDrawingDC, 0, 0, iWidth, iHeight, iHandle, iStartX, iStartY, WinAPI.SRCCOPY);
                 Graphics iDrawingGraphics = Graphics.FromHdc(iDrawingDC);
 
                 int iMoveX = 0;
@@ -101,13 +101,13 @@ namespace ShowMouse.DataTypes
                 iBackBufferGraphics.DrawLine(paDrawingPen, new Point(iMoveX + iShapeSize - 1, iMoveY), new Point(iMoveX + iShapeSize - 1, iMoveY + iShapeSize - 1));
                 iBackBufferGraphics.DrawLine(paDrawingPen, new Point(iMoveX, iMoveY + iShapeSize - 1), new Point(iMoveX + iShapeSize - 1, iMoveY + iShapeSize - 1));
                 
-                WinAPI.BitBlt(iHandle, (int)iStartX, (int)iStartY, iWidth, iHeight, iBackBufferHDC, 0, 0, WinAPI.SRCCOPY);
+                WinAPI.BitBlt(iHandle, iStartX, iStartY, iWidth, iHeight, iBackBufferHDC, 0, 0, WinAPI.SRCCOPY);
 
                 // The pause is how long each frame stays visible and blocks the calling thread, so
                 // a full run of four frames at 25 ms takes at least 100 ms.
                 Thread.Sleep(iDrawingSpeed);
 
-                WinAPI.BitBlt(iHandle, (int)iStartX, (int)iStartY, iWidth, iHeight, iDrawingDC, 0, 0, WinAPI.SRCCOPY);
+                WinAPI.BitBlt(iHandle, iStartX, iStartY, iWidth, iHeight, iDrawingDC, 0, 0, WinAPI.SRCCOPY);
                 
                 iBackBufferGraphics.Dispose();
                 iBackBufferGraphics = null;
@@ -161,8 +161,8 @@ namespace ShowMouse.DataTypes
             int iHeight;
             float fLineWidth = smlLineStyle.fWidth;
             int iShapeSize = iSize;
-            double iStartX = (pXY.X - (iShapeSize / 2));
-            double iStartY = (pXY.Y - (iShapeSize / 2));
+            int iStartX = pXY.X - iShapeSize / 2;
+            int iStartY = pXY.Y - iShapeSize / 2;
 
             while (iShapeSize > 0)
             {
@@ -173,13 +173,13 @@ namespace ShowMouse.DataTypes
                 IntPtr iBackBufferHDC = WinAPI.CreateCompatibleDC(iHandle);
                 IntPtr iBackBufferHBmp = WinAPI.CreateCompatibleBitmap(iHandle, iWidth, iHeight);
                 WinAPI.SelectObject(iBackBufferHDC, iBackBufferHBmp);
-                WinAPI.BitBlt(iBackBufferHDC, 0, 0, iWidth, iHeight, iHandle, (int)iStartX, (int)iStartY, WinAPI.SRCCOPY);
+                WinAPI.BitBlt(iBackBufferHDC, 0, 0, iWidth, iHeight, iHandle, iStartX, iStartY, WinAPI.SRCCOPY);
                 Graphics iBackBufferGraphics = Graphics.FromHdc(iBackBufferHDC);                
 
                 IntPtr iDrawingDC = WinAPI.CreateCompatibleDC(iHandle);
                 IntPtr iDrawingHBmp = WinAPI.CreateCompatibleBitmap(iHandle, iWidth, iHeight);
                 WinAPI.SelectObject(iDrawingDC, iDrawingHBmp);
-                WinAPI.BitBlt(iDrawingDC, 0, 0, iWidth, iHeight, iHandle, (int)iStartX, (int)iStartY, WinAPI.SRCCOPY);
+                WinAPI.BitBlt(iDrawingDC, 0, 0, iWidth, iHeight, iHandle, iStartX, iStartY, WinAPI.SRCCOPY);
                 Graphics iDrawingGraphics = Graphics.FromHdc(iDrawingDC);              
 
                 int iMoveX = 0;
@@ -191,11 +191,11 @@ namespace ShowMouse.DataTypes
                 iBackBufferGraphics.DrawLine(paDrawingPen, new Point(iMoveX, iMoveY + iShapeSize / 2), new Point(iMoveX + iShapeSize - 1, iMoveY + iShapeSize / 2));
                 iBackBufferGraphics.DrawLine(paDrawingPen, new Point(iMoveX + iShapeSize / 2, iMoveY), new Point(iMoveX + iShapeSize / 2, iMoveY + iShapeSize - 1));
 
-                WinAPI.BitBlt(iHandle, (int)iStartX, (int)iStartY, iWidth, iHeight, iBackBufferHDC, 0, 0, WinAPI.SRCCOPY);
+                WinAPI.BitBlt(iHandle, iStartX, iStartY, iWidth, iHeight, iBackBufferHDC, 0, 0, WinAPI.SRCCOPY);
 
                 Thread.Sleep(iDrawingSpeed);
 
-                WinAPI.BitBlt(iHandle, (int)iStartX, (int)iStartY, iWidth, iHeight, iDrawingDC, 0, 0, WinAPI.SRCCOPY);
+                WinAPI.BitBlt(iHandle, iStartX, iStartY, iWidth, iHeight, iDrawingDC, 0, 0, WinAPI.SRCCOPY);
 
                 iBackBufferGraphics.Dispose();
                 iBackBufferGraphics = null;
